@@ -1,5 +1,4 @@
 using System.DirectoryServices;
-using System.DirectoryServices.AccountManagement;
 using System.Linq;
 
 namespace DesktopSSPR
