@@ -48,6 +48,16 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ByteBlockRoundTripsWithSettingsDefaults()
+        {
+            byte[] data = RandomNumberGenerator.GetBytes(4096);
+
+            byte[] cipher = Encrypt.BytesToBytes(data, data.Length);
+
+            Assert.Equal(data, Decrypt.BytesFromBytes(cipher, cipher.Length));
+        }
+
+        [Fact]
         public void KeyedHashesMatchMd5AndSha512()
         {
             Assert.Equal("e51cd24f1c9e", Hash.SimpleHashWithKey(Text, 12, "my hash key"));

@@ -41,6 +41,18 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ByteBlockRoundTrips()
+        {
+            byte[] data = RandomNumberGenerator.GetBytes(4096);
+            byte[] key = RandomNumberGenerator.GetBytes(32);
+            byte[] iv = RandomNumberGenerator.GetBytes(16);
+
+            byte[] cipher = encDec.EncryptBytesToBytes(data, data.Length, key, iv);
+
+            Assert.Equal(data, encDec.DecryptBytesFromBytes(cipher, cipher.Length, key, iv));
+        }
+
+        [Fact]
         public void KeyedHashesMatchMd5AndSha512()
         {
             Assert.Equal("e51cd24f1c9e", encDec.SimpleHashWithKey(Text, 12, "my hash key"));

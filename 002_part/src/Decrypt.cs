@@ -100,7 +100,7 @@ namespace EncryptionLibrary
                 {
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
-                        csDecrypt.Read(cipherOut, 0, size - 16);                    
+                        csDecrypt.ReadExactly(cipherOut, 0, size - 16);                    
                     }
                 }
             }

@@ -216,7 +216,7 @@ namespace ObvoVo
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
 
-                        csDecrypt.Read(plaintext, 0, size - 16);
+                        csDecrypt.ReadExactly(plaintext, 0, size - 16);
 
                     }
                 }
