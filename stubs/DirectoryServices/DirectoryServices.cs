@@ -21,7 +21,7 @@ namespace System.DirectoryServices
 
         public string Password;
 
-        public bool Has(string attribute, string value)
+        internal bool Has(string attribute, string value)
         {
             string own;
             return value != null && Attributes.TryGetValue(attribute, out own)
@@ -46,11 +46,11 @@ namespace System.DirectoryServices
             Properties = new PropertyCollection(user.Attributes);
         }
 
-        public string Path { get; private set; }
+        internal string Path { get; private set; }
 
-        public string Username { get; private set; }
+        internal string Username { get; private set; }
 
-        public string Password { get; private set; }
+        internal string Password { get; private set; }
 
         public PropertyCollection Properties { get; private set; }
 
