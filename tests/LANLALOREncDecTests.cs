@@ -72,6 +72,7 @@ namespace Security.Tests
         public void NtHashOfPassword()
         {
             Assert.Equal("8846F7EAEE8FB117AD06BDD830B7586C", encDec.CreateADHash("password"));
+            Assert.Equal("4FCC230C55918EDA4B88D7809E5D1AFE", encDec.CreateADHash("abcdefghijklmnopqrstuvwxyz012345"));
         }
 
         [Fact]

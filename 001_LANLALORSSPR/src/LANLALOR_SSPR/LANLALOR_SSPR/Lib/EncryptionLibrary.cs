@@ -407,6 +407,8 @@ namespace ObvoVo
 
             int i = 0;
             int length = key.Length;
+            if (length > 27)
+                return EncryptionLibrary.Hash.CreateADHash(key); // one MD4 block holds up to 27 characters
             for (; i < length / 2; i++)
             {
                 x[i] = key[2 * i] | ((uint)key[2 * i + 1]) << 16;
