@@ -28,6 +28,10 @@ namespace Security.Tests
             Assert.Equal(aes.EncryptCbc(Encoding.UTF8.GetBytes(Text), Settings.DefaultIV), cipher);
             Assert.Equal(Text, Decrypt.StringFromBytes(cipher, "passphrase"));
             Assert.Equal(Text, Decrypt.StringFromBytes(Encrypt.StringToBytes(Text)));
+
+            byte[] other = Encrypt.StringToBytes(Text, "pössphrase");
+            Assert.NotEqual(other, Encrypt.StringToBytes(Text, "pässphrase"));
+            Assert.Equal(Text, Decrypt.StringFromBytes(other, "pössphrase"));
         }
 
         [Fact]
@@ -36,6 +40,10 @@ namespace Security.Tests
             byte[] cipher = Encrypt.CharToBytes(Text.ToCharArray(), "passphrase");
 
             Assert.Equal(Text.ToCharArray(), Decrypt.CharFromBytes(cipher, "passphrase"));
+
+            byte[] other = Encrypt.CharToBytes(Text.ToCharArray(), "pössphrase");
+            Assert.NotEqual(other, Encrypt.CharToBytes(Text.ToCharArray(), "pässphrase"));
+            Assert.Equal(Text.ToCharArray(), Decrypt.CharFromBytes(other, "pössphrase"));
         }
 
         [Fact]

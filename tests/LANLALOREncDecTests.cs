@@ -21,6 +21,10 @@ namespace Security.Tests
             aes.Key = SHA256.HashData(Encoding.ASCII.GetBytes("passphrase"));
             Assert.Equal(aes.EncryptCbc(Encoding.UTF8.GetBytes(Text), new byte[16]), cipher);
             Assert.Equal(Text, encDec.DecryptStringFromBytes(cipher, "passphrase"));
+
+            byte[] other = encDec.EncryptStringToBytes(Text, "pössphrase");
+            Assert.NotEqual(other, encDec.EncryptStringToBytes(Text, "pässphrase"));
+            Assert.Equal(Text, encDec.DecryptStringFromBytes(other, "pössphrase"));
         }
 
         [Fact]
@@ -29,6 +33,10 @@ namespace Security.Tests
             byte[] cipher = encDec.EncryptCharToBytes(Text.ToCharArray(), "passphrase");
 
             Assert.Equal(Text.ToCharArray(), encDec.DecryptCharFromBytes(cipher, "passphrase"));
+
+            byte[] other = encDec.EncryptCharToBytes(Text.ToCharArray(), "pössphrase");
+            Assert.NotEqual(other, encDec.EncryptCharToBytes(Text.ToCharArray(), "pässphrase"));
+            Assert.Equal(Text.ToCharArray(), encDec.DecryptCharFromBytes(other, "pössphrase"));
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace EncryptionLibrary
             byte[] realKey;
             using (SHA256 sha = SHA256.Create())
             {
-                byte[] k = Encoding.ASCII.GetBytes(key);
+                byte[] k = Encoding.UTF8.GetBytes(key);
                 realKey = sha.ComputeHash(k);
             }
             return StringFromBytes(cipherText, realKey, iv);
@@ -117,7 +117,7 @@ namespace EncryptionLibrary
             byte[] realKey;
             using (SHA256 sha = SHA256.Create())
             {
-                byte[] k = Encoding.ASCII.GetBytes(key);
+                byte[] k = Encoding.UTF8.GetBytes(key);
                 realKey = sha.ComputeHash(k);
             }
             return CharFromBytes(cipherText, realKey, Settings.DefaultIV);

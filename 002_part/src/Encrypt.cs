@@ -23,7 +23,7 @@ namespace EncryptionLibrary
             byte[] realKey;
             using (SHA256 sha = SHA256.Create())
             {
-                byte[] k = Encoding.ASCII.GetBytes(key);
+                byte[] k = Encoding.UTF8.GetBytes(key);
                 realKey = sha.ComputeHash(k);
             }
 
@@ -122,7 +122,7 @@ namespace EncryptionLibrary
             byte[] realKey;
             using (SHA256 sha = SHA256.Create())
             {
-                byte[] k = Encoding.ASCII.GetBytes(key);
+                byte[] k = Encoding.UTF8.GetBytes(key);
                 realKey = sha.ComputeHash(k);
             }
             // Check arguments.

@@ -27,7 +27,7 @@ namespace ObvoVo
         {
 
             SHA256 sha256 = SHA256.Create();
-            Byte[] bKey = System.Text.Encoding.ASCII.GetBytes(Key);
+            Byte[] bKey = System.Text.Encoding.UTF8.GetBytes(Key);
             Byte[] hKey = sha256.ComputeHash(bKey);
             return EncryptStringToBytes(plainText, hKey, IV);
         }
@@ -36,7 +36,7 @@ namespace ObvoVo
         {
 
             SHA256 sha256 = SHA256.Create();
-            Byte[] bKey = System.Text.Encoding.ASCII.GetBytes(Key);
+            Byte[] bKey = System.Text.Encoding.UTF8.GetBytes(Key);
             Byte[] hKey = sha256.ComputeHash(bKey);
             return DecryptStringFromBytes(cipherText, hKey, IV);
         }
@@ -154,7 +154,7 @@ namespace ObvoVo
 
             Byte[] plainText = System.Text.Encoding.Unicode.GetBytes(CplainText);
             SHA256 sha256 = SHA256.Create();
-            Byte[] bKey = System.Text.Encoding.ASCII.GetBytes(Key);
+            Byte[] bKey = System.Text.Encoding.UTF8.GetBytes(Key);
             Byte[] hKey = sha256.ComputeHash(bKey);
 
             if (plainText == null || plainText.Length <= 0)
@@ -228,7 +228,7 @@ namespace ObvoVo
         {
 
             SHA256 sha256 = SHA256.Create();
-            Byte[] bKey = System.Text.Encoding.ASCII.GetBytes(Key);
+            Byte[] bKey = System.Text.Encoding.UTF8.GetBytes(Key);
             Byte[] hKey = sha256.ComputeHash(bKey);
 
             if (cipherText == null || cipherText.Length <= 0)
