@@ -54,13 +54,13 @@ namespace ObvoVo
                 throw new ArgumentNullException("Key");
             byte[] encrypted;
 
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = Key;
-                rijdael.IV = IV;
+                rijndael.KeySize = 256;
+                rijndael.Key = Key;
+                rijndael.IV = IV;
 
-                ICryptoTransform encryptor = rijdael.CreateEncryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform encryptor = rijndael.CreateEncryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream msEncrypt = new MemoryStream())
                 {
@@ -90,13 +90,13 @@ namespace ObvoVo
 
             string plaintext = null;
 
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = Key;
-                rijdael.IV = IV;
+                rijndael.KeySize = 256;
+                rijndael.Key = Key;
+                rijndael.IV = IV;
 
-                ICryptoTransform decryptor = rijdael.CreateDecryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream msDecrypt = new MemoryStream(cipherText))
                 {
@@ -124,13 +124,13 @@ namespace ObvoVo
             if (IV == null || IV.Length <= 0)
                 throw new ArgumentNullException("Key");
             byte[] encrypted;
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = Key;
-                rijdael.IV = IV;
+                rijndael.KeySize = 256;
+                rijndael.Key = Key;
+                rijndael.IV = IV;
 
-                ICryptoTransform encryptor = rijdael.CreateEncryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform encryptor = rijndael.CreateEncryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream msEncrypt = new MemoryStream())
                 {
@@ -166,13 +166,13 @@ namespace ObvoVo
 
             byte[] encrypted, plainTextBytes;
 
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = hKey;
-                rijdael.IV = defaultIV;
+                rijndael.KeySize = 256;
+                rijndael.Key = hKey;
+                rijndael.IV = defaultIV;
 
-                ICryptoTransform encryptor = rijdael.CreateEncryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform encryptor = rijndael.CreateEncryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream msEncrypt = new MemoryStream())
                 {
@@ -203,13 +203,13 @@ namespace ObvoVo
                 throw new ArgumentNullException("Key");
 
             byte[] plaintext = new byte[size - 16];
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = Key;
-                rijdael.IV = IV;
+                rijndael.KeySize = 256;
+                rijndael.Key = Key;
+                rijndael.IV = IV;
 
-                ICryptoTransform decryptor = rijdael.CreateDecryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
 
                 using (MemoryStream msDecrypt = new MemoryStream(cipherText))
                 {
@@ -239,13 +239,13 @@ namespace ObvoVo
                 throw new ArgumentNullException("Key");
 
             byte[] plaintext;
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = hKey;
-                rijdael.IV = defaultIV;
+                rijndael.KeySize = 256;
+                rijndael.Key = hKey;
+                rijndael.IV = defaultIV;
 
-                ICryptoTransform decryptor = rijdael.CreateDecryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
 
 
                 plaintext = decryptor.TransformFinalBlock(cipherText, 0, cipherText.Length);
@@ -266,13 +266,13 @@ namespace ObvoVo
                 throw new ArgumentNullException("Key");
 
             byte[] plaintext;
-            using (RijndaelManaged rijdael = new RijndaelManaged())
+            using (RijndaelManaged rijndael = new RijndaelManaged())
             {
-                rijdael.KeySize = 256;
-                rijdael.Key = hKey;
-                rijdael.IV = IV;
+                rijndael.KeySize = 256;
+                rijndael.Key = hKey;
+                rijndael.IV = IV;
 
-                ICryptoTransform decryptor = rijdael.CreateDecryptor(rijdael.Key, rijdael.IV);
+                ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
 
 
                 plaintext = decryptor.TransformFinalBlock(cipherText, 0, cipherText.Length);
