@@ -83,7 +83,7 @@ namespace EncryptionLibrary
             if (iv == null || iv.Length == 0)
                 throw new ArgumentNullException("iv");
 
-            byte[] cipherOut = new byte[size - 16];
+            byte[] decrypted = new byte[size - 16];
 
             // Create an Rijndael object with the specified key and IV.
             using (RijndaelManaged rijAlg = new RijndaelManaged())
@@ -100,11 +100,11 @@ namespace EncryptionLibrary
                 {
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
-                        csDecrypt.ReadExactly(cipherOut, 0, size - 16);                    
+                        csDecrypt.ReadExactly(decrypted, 0, size - 16);                    
                     }
                 }
             }
-            return cipherOut;
+            return decrypted;
         }
 
         public static char[] CharFromBytes(byte[] cipherText)

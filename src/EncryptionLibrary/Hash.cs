@@ -13,10 +13,10 @@ namespace EncryptionLibrary
         public static string SimpleHashWithKey(string text, int lengthofoutput, string keytohash)
         {
             byte[] hashedbytes;
-            using (System.Security.Cryptography.MD5 sha = System.Security.Cryptography.MD5.Create())
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
             {
                 byte[] t = System.Text.Encoding.ASCII.GetBytes(text + keytohash);
-                hashedbytes = sha.ComputeHash(t);
+                hashedbytes = md5.ComputeHash(t);
             }
 
             return Encoder.ByteArrayToString(hashedbytes).Substring(0, lengthofoutput);
@@ -37,11 +37,11 @@ namespace EncryptionLibrary
 
         public static string CreateADHash(string password)
         {
-            var x = new MD4Digest();
+            var md4 = new MD4Digest();
             byte[] incoming = System.Text.Encoding.Unicode.GetBytes(password);
-            x.BlockUpdate(incoming, 0, incoming.Length);
+            md4.BlockUpdate(incoming, 0, incoming.Length);
             byte[] result = new byte[16];
-            x.DoFinal(result, 0);
+            md4.DoFinal(result, 0);
             return BitConverter.ToString(result).Replace("-", "");
 
         }

@@ -164,7 +164,7 @@ namespace ObvoVo
             if (defaultIV == null || defaultIV.Length <= 0)
                 throw new ArgumentNullException("Key");
 
-            byte[] encrypted, plainTextBytes;
+            byte[] encrypted, cipherTextBytes;
 
             using (RijndaelManaged rijndael = new RijndaelManaged())
             {
@@ -180,14 +180,14 @@ namespace ObvoVo
                     {
                         using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))
                         {
-                            plainTextBytes = encryptor.TransformFinalBlock(plainText, 0, plainText.Length);
+                            cipherTextBytes = encryptor.TransformFinalBlock(plainText, 0, plainText.Length);
                             csEncrypt.Write(plainText, 0, plainText.Length);
                         }
                         encrypted = msEncrypt.ToArray();
                     }
                 }
             }
-            return plainTextBytes;
+            return cipherTextBytes;
         }
 
 
@@ -370,9 +370,9 @@ namespace ObvoVo
         public string StrongHashWithKey(string text, string keytohash)
         {
             text += keytohash;
-            SHA512 sHA512 = System.Security.Cryptography.SHA512.Create();
+            SHA512 sha512 = System.Security.Cryptography.SHA512.Create();
             byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(text);
-            byte[] hash = sHA512.ComputeHash(inputBytes);
+            byte[] hash = sha512.ComputeHash(inputBytes);
             string shash = ByteArrayToString(hash);
 
             return (shash);
@@ -402,7 +402,7 @@ namespace ObvoVo
             char[] tabDigits = new char[]{'0', '1', '2', '3', '4', '5', '6', '7', '8', '9',
                 'A', 'B', 'C', 'D', 'E', 'F'};
             uint[] x = new uint[16];
-            uint[] List = new uint[4];
+            uint[] digest = new uint[4];
             char[] TxtDigest = new char[32];
 
             int i = 0;
@@ -528,16 +528,16 @@ namespace ObvoVo
             b = b << 15 | b >> 32 - 15;
 
 
-            List[0x0] = a + 0x67452301;
-            List[0x1] = b + 0xEFCDAB89;
-            List[0x2] = c + 0x98BADCFE;
-            List[0x3] = d + 0x10325476;
+            digest[0x0] = a + 0x67452301;
+            digest[0x1] = b + 0xEFCDAB89;
+            digest[0x2] = c + 0x98BADCFE;
+            digest[0x3] = d + 0x10325476;
 
             i = 0;
             for (; i < 4; i++)
             {
                 int j = 0;
-                uint h = List[i];
+                uint h = digest[i];
                 for (; j < 4; j++)
                 {
                     uint d_i = h % 256;
