@@ -125,11 +125,10 @@ namespace EncryptionLibrary
 
         public static char[] CharFromBytes(byte[] cipherText, byte[] key, byte[] iv)
         {
-            var keyChars = key;
             // Check arguments.
             if (cipherText == null || cipherText.Length == 0)
                 throw new ArgumentNullException("cipherText");
-            if (keyChars == null || keyChars.Length == 0)
+            if (key == null || key.Length == 0)
                 throw new ArgumentNullException("key");
             if (iv == null || iv.Length == 0)
                 throw new ArgumentNullException("iv");
@@ -139,7 +138,7 @@ namespace EncryptionLibrary
             using (RijndaelManaged rijAlg = new RijndaelManaged())
             {
                 rijAlg.KeySize = 256;
-                rijAlg.Key = keyChars;
+                rijAlg.Key = key;
                 rijAlg.IV = iv;
 
                 ICryptoTransform decryptor = rijAlg.CreateDecryptor(rijAlg.Key, rijAlg.IV);

@@ -251,16 +251,14 @@ namespace ObvoVo
                 plaintext = decryptor.TransformFinalBlock(cipherText, 0, cipherText.Length);
 
             }
-            char[] CT = System.Text.Encoding.Unicode.GetChars(plaintext);
-            return CT;
+            return System.Text.Encoding.Unicode.GetChars(plaintext);
         }
 
         public char[] DecryptCharFromBytes(Byte[] cipherText, Byte[] Key, Byte[] IV)
         {
-            Byte[] hKey = Key;
             if (cipherText == null || cipherText.Length <= 0)
                 throw new ArgumentNullException("cipherText");
-            if (hKey == null || hKey.Length <= 0)
+            if (Key == null || Key.Length <= 0)
                 throw new ArgumentNullException("Key");
             if (IV == null || IV.Length <= 0)
                 throw new ArgumentNullException("Key");
@@ -269,7 +267,7 @@ namespace ObvoVo
             using (RijndaelManaged rijndael = new RijndaelManaged())
             {
                 rijndael.KeySize = 256;
-                rijndael.Key = hKey;
+                rijndael.Key = Key;
                 rijndael.IV = IV;
 
                 ICryptoTransform decryptor = rijndael.CreateDecryptor(rijndael.Key, rijndael.IV);
@@ -278,8 +276,7 @@ namespace ObvoVo
                 plaintext = decryptor.TransformFinalBlock(cipherText, 0, cipherText.Length);
 
             }
-            char[] CT = System.Text.Encoding.Unicode.GetChars(plaintext);
-            return CT;
+            return System.Text.Encoding.Unicode.GetChars(plaintext);
         }
 
         public string deXOR(string xoredpassword, string suppliedkey)
@@ -292,8 +289,7 @@ namespace ObvoVo
                 retval[i] = ((char)(xoredpassword[i] ^ suppliedkey[i % suppliedkey.Length] ^ extrakey[i % extrakey.Length]));
                 Out.Append(retval[i]);
             }
-            var returnvalue = Out.ToString();
-            return returnvalue;
+            return Out.ToString();
         }
 
         public string XOR(string plaintext, string suppliedkey)
@@ -314,41 +310,28 @@ namespace ObvoVo
         {
 
             var xoredplaintext = XOR(plaintext, suppliedkey);
-            var encrypteddata = EncryptStringToBytes(xoredplaintext, EncryptionKey);
-
-
-            return encrypteddata;
-
+            return EncryptStringToBytes(xoredplaintext, EncryptionKey);
         }
 
         public byte[] EncryptAndXor(string plaintext, byte[] EncryptionKey, byte[] IV, string suppliedkey)
         {
 
             var xoredplaintext = XOR(plaintext, suppliedkey);
-            var encrypteddata = EncryptStringToBytes(xoredplaintext, EncryptionKey, IV);
-
-
-            return encrypteddata;
-
-
+            return EncryptStringToBytes(xoredplaintext, EncryptionKey, IV);
         }
 
         public string DecryptAndDexor(byte[] encrypteddata, string EncryptionKey, string suppliedkey)
         {
 
             var xorchardata = DecryptStringFromBytes(encrypteddata, EncryptionKey);
-            var dexordata = this.deXOR(xorchardata, suppliedkey);
-
-            return dexordata;
+            return this.deXOR(xorchardata, suppliedkey);
         }
 
         public string DecryptAndDexor(byte[] encrypteddata, byte[] EncryptionKey, byte[] IV, string suppliedkey)
         {
 
             var xorchardata = DecryptStringFromBytes(encrypteddata, EncryptionKey, IV);
-            var dexordata = this.deXOR(xorchardata, suppliedkey);
-
-            return dexordata;
+            return this.deXOR(xorchardata, suppliedkey);
         }
 
         public string SimpleHash(string text, int lengthofoutput)
@@ -373,9 +356,7 @@ namespace ObvoVo
             SHA512 sha512 = System.Security.Cryptography.SHA512.Create();
             byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(text);
             byte[] hash = sha512.ComputeHash(inputBytes);
-            string shash = ByteArrayToString(hash);
-
-            return (shash);
+            return ByteArrayToString(hash);
         }
 
 
@@ -424,10 +405,10 @@ namespace ObvoVo
             }
 
             x[14] = (uint)length << 4;
-            uint a = (uint)1732584193;
+            uint a = 0x67452301;
             uint b = 0xEFCDAB89;
             uint c = 0x98BADCFE;
-            uint d = (uint)271733878;
+            uint d = 0x10325476;
 
             a += (d ^ (b & (c ^ d))) + x[0x0];
             a = a << 3 | a >> 32 - 3;
@@ -542,9 +523,9 @@ namespace ObvoVo
                 {
                     uint d_i = h % 256;
                     TxtDigest[i * 8 + j * 2 + 0x1] = tabDigits[d_i % 16]; ///unicode low nybble
-                    d_i /= (uint)16;
+                    d_i /= 16;
                     TxtDigest[i * 8 + j * 2 + 0x0] = tabDigits[d_i % 16]; ///unicode high nybble
-                    h /= (uint)256;
+                    h /= 256;
                 }
             }
             return string.Join<char>(string.Empty, TxtDigest);
