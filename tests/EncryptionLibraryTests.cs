@@ -24,7 +24,7 @@ namespace Security.Tests
             byte[] cipher = Encrypt.StringToBytes(Text, "passphrase");
 
             Aes aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.ASCII.GetBytes("passphrase"));
+            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes("passphrase"));
             Assert.Equal(aes.EncryptCbc(Encoding.UTF8.GetBytes(Text), Settings.DefaultIV), cipher);
             Assert.Equal(Text, Decrypt.StringFromBytes(cipher, "passphrase"));
             Assert.Equal(Text, Decrypt.StringFromBytes(Encrypt.StringToBytes(Text)));

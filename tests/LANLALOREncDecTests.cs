@@ -18,7 +18,7 @@ namespace Security.Tests
             byte[] cipher = encDec.EncryptStringToBytes(Text, "passphrase");
 
             Aes aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.ASCII.GetBytes("passphrase"));
+            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes("passphrase"));
             Assert.Equal(aes.EncryptCbc(Encoding.UTF8.GetBytes(Text), new byte[16]), cipher);
             Assert.Equal(Text, encDec.DecryptStringFromBytes(cipher, "passphrase"));
 
